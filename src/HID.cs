@@ -75,9 +75,9 @@ namespace SkyController
             // set cbSize of the detail structure
             Marshal.WriteInt32(pUnmanagedBytes, 4 + Marshal.SystemDefaultCharSize);
             SetupDiGetDeviceInterfaceDetail(gs_DeviceInfo, ref pInterfaceData, pUnmanagedBytes, dwDetailDataSize, ref dwDetailDataSize, IntPtr.Zero);
-            // The device path string starts right after the 4-byte cbSize field. ToInt32 assumes a
-            // 32-bit pointer.
-            IntPtr pToStringAuto = new IntPtr(pUnmanagedBytes.ToInt32() + 4);
+            // The device path string starts right after the 4-byte cbSize field. ToInt64 holds a
+            // pointer of either size.
+            IntPtr pToStringAuto = new IntPtr(pUnmanagedBytes.ToInt64() + 4);
             DetailData.DevicePath = Marshal.PtrToStringAuto(pToStringAuto);
             // The path was already copied into a managed string, so the unmanaged buffer can be
             // freed here.
