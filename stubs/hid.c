@@ -101,22 +101,19 @@ int CreateFile(const char *lpFileName, int dwDesiredAccess, int dwShareMode, voi
                int dwCreationDisposition, int dwFlagsAndAttributes, int hTemplateFile)
 {
     DEVICE_SET *set = read_devices();
-    int handle = -1;   /* INVALID_HANDLE_VALUE */
-    for (int i = 0; i < set->count && handle == -1; i++)
+    int present = 0;
+    for (int i = 0; i < set->count; i++)
+        present |= strcmp(set->paths[i], lpFileName) == 0;
+    SetupDiDestroyDeviceInfoList(set);
+    for (int h = 0; present && h < MAX_HANDLES; h++)
     {
-        if (strcmp(set->paths[i], lpFileName) != 0)
-            continue;
-        for (int h = 0; h < MAX_HANDLES && handle == -1; h++)
+        if (!open_handles[h])
         {
-            if (!open_handles[h])
-            {
-                open_handles[h] = strdup(lpFileName);
-                handle = h + 1;
-            }
+            open_handles[h] = strdup(lpFileName);
+            return h + 1;
         }
     }
-    SetupDiDestroyDeviceInfoList(set);
-    return handle;
+    return -1;   /* INVALID_HANDLE_VALUE */
 }
 
 static const char *handle_path(int hObject)
